@@ -1,7 +1,7 @@
-using MM.Audio;
+using ELLEDEX.Audio;
 using UnityEngine;
-using MM.CharacterCreation;
-using MM.CharacterCreation.Character;
+using ELLEDEX.CharacterCreation;
+using ELLEDEX.CharacterCreation.Character;
 using LB_Utility.Singletons;
 
 namespace ELLEDEX.DialogueSystem

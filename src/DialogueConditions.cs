@@ -1,9 +1,9 @@
-using MM.PlayerProgression.Conditions;
-using MM.DataConditions;
-using MM.DataConditions.GenericDataConditionComparers;
-using MM.Encounter.DataConditions;
-using MM.PlayerProgression;
-using MM.Database;
+using ELLEDEX.PlayerProgression.Conditions;
+using ELLEDEX.DataConditions;
+using ELLEDEX.DataConditions.GenericDataConditionComparers;
+using ELLEDEX.Encounter.DataConditions;
+using ELLEDEX.PlayerProgression;
+using ELLEDEX.Database;
 
 namespace ELLEDEX.DialogueSystem
 {

@@ -1,4 +1,4 @@
-using MM.GenericGameEvents;
+using ELLEDEX.GenericGameEvents;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

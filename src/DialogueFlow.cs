@@ -1,4 +1,4 @@
-using MM.PlayerProgression.Conditions;
+using ELLEDEX.PlayerProgression.Conditions;
 using UnityEngine;
 
 namespace ELLEDEX.DialogueSystem

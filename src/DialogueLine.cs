@@ -2,7 +2,6 @@ using System;
 using ELLEDEX.Loca;
 using UnityEngine;
 using UnityEngine.Localization;
-using UnityEngine.Localization.SmartFormat.Utilities;
 using Locale = UnityEngine.Localization.Locale;
 using LocalizationSettings = UnityEngine.Localization.Settings.LocalizationSettings;
 

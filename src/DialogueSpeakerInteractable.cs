@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using WelroRix.Unity.EventManager;
-using WelroRix.Unity.Extensions;
+using LB_Utility.Unity.EventManager;
+using LB_Utility.Unity.Extensions;
 using ELLEDEX.Entities;
 using ELLEDEX.Entities.PossessionSystem;
 using ELLEDEX.Entities.SubComponents;

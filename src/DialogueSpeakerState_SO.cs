@@ -1,4 +1,4 @@
-using WelroRix.Unity;
+using LB_Utility.Unity;
 using ELLEDEX.GenericGameEvents;
 using TMPro;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using MM.GenericGameEvents;
+using ELLEDEX.GenericGameEvents;
 using Sirenix.Serialization;
 using UnityEngine;
 

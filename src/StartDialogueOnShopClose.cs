@@ -5,7 +5,7 @@ using ELLEDEX.PlayerProgression.Conditions;
 using ELLEDEX.Shop;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
-using WelroRix.Unity;
+using LB_Utility.Unity;
 using UnityEngine;
 
 

@@ -1,10 +1,10 @@
 using System.Linq;
-using WelroRix.Unity.EventManager;
+using LB_Utility.Unity.EventManager;
 using ELLEDEX.Entities;
 using ELLEDEX.Entities.PossessionSystem;
 using ELLEDEX.GenericGameEvents;
 using ELLEDEX.Interactables;
-using WelroRix.Unity.Extensions;
+using LB_Utility.Unity.Extensions;
 using UnityEngine;
 using UnityEngine.Localization;
 

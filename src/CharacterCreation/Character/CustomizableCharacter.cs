@@ -1,0 +1,26 @@
+using System;
+using UnityEngine;
+
+namespace ELLEDEX.CharacterCreation.Character
+{
+	/// <summary>
+	/// A character whose looks are built from a configuration.
+	/// </summary>
+	public class CustomizableCharacter : MonoBehaviour
+	{
+		private CharacterCustomizationSaveData m_configuration;
+
+		public CharacterCustomizationSaveData Configuration => m_configuration;
+
+		/// <summary>
+		/// Raised when a configuration has been loaded onto the character.
+		/// </summary>
+		public event Action<CharacterCustomizationSaveData> OnConfigurationLoaded;
+
+		public void LoadConfiguration(CharacterCustomizationSaveData _configuration)
+		{
+			m_configuration = _configuration;
+			OnConfigurationLoaded?.Invoke(m_configuration);
+		}
+	}
+}
