@@ -36,8 +36,8 @@ namespace ELLEDEX.DialogueSystem
 				int delimiterPos = iFindLastDelimiterPosition(sanitizedText);
 
 				// This only logs. The text is still split at the last delimiter or kept whole.
-				// With a limit of 0 any non-empty text without a delimiter logs an error.
-				if(sanitizedText.Length > _iCharacterLimit)
+				// A limit of 0 disables the check.
+				if(_iCharacterLimit > 0 && sanitizedText.Length > _iCharacterLimit)
 				{
 					if(delimiterPos >= _iCharacterLimit)
 					{
@@ -56,8 +56,8 @@ namespace ELLEDEX.DialogueSystem
 				string strLine = sanitizedText.Substring(0, delimiterPos + 1);
 				strLine = strLine.Trim(' ', '\n');
 
-				// Empty lines are skipped, but the index still goes up, so a list from an earlier
-				// call keeps its old entry at that slot.
+				// Empty lines are skipped and take no slot, so the count returned is the count
+				// of lines written.
 				if(strLine.Length > 0)
 				{
 					// The list is overwritten in place. Entries past the returned count are kept
@@ -70,6 +70,8 @@ namespace ELLEDEX.DialogueSystem
 					{
 						_list.Add(strLine);
 					}
+
+					iLineIndex++;
 				}
 
 				int startFollowAfterDelimiter = delimiterPos + 1;
@@ -82,8 +84,6 @@ namespace ELLEDEX.DialogueSystem
 				}
 
 				sanitizedText = sanitizedText.Substring(startFollowAfterDelimiter);
-
-				iLineIndex++;
 			}
 			while(sanitizedText.Length > 0);
 
