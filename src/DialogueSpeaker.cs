@@ -55,7 +55,7 @@ namespace ELLEDEX.DialogueSystem
 		private List<DialogueFlow> m_liLoopDialogues;
 		/// <summary>
 		/// Rotation index into m_liLoopDialogues; it is not reset when the list is rebuilt, so
-		/// GetNextLoopDialogue returns null while it is at or past Count.
+		/// GetNextLoopDialogue wraps it back into range first.
 		/// </summary>
 		private int m_iActiveLoopDialogue;
 
@@ -396,7 +396,7 @@ namespace ELLEDEX.DialogueSystem
 				DisposeAndRemoveInitializedConditionList(_conditionList);
 
 				// After removal m_iActiveLoopDialogue may point past the end; GetNextLoopDialogue
-				// returns null then.
+				// wraps it back into range.
 				m_liLoopDialogues.Remove(_dialogueFlow);
 				bUpdateHasAnyDialogue();
 			}
@@ -424,7 +424,8 @@ namespace ELLEDEX.DialogueSystem
 				// Already initialized
 				return;
 			}
-			_conditionList.bInitializeConditionsEventBased(_changedCallback);
+			// A null list counts as unconditionally met and has nothing to watch.
+			_conditionList?.bInitializeConditionsEventBased(_changedCallback);
 		}
 		#endregion
 
@@ -463,8 +464,10 @@ namespace ELLEDEX.DialogueSystem
 		internal DialogueFlow GetNextLoopDialogue()
 		{
 			// Example: with 3 Loop Dialogues the index goes 0, 1, 2, 0.
-			if(m_liLoopDialogues != null && m_liLoopDialogues.Count > m_iActiveLoopDialogue)
+			if(m_liLoopDialogues != null && m_liLoopDialogues.Count > 0)
 			{
+				// The list may have shrunk since the last call.
+				MathHelper.ModifyZeroBasedIndex(ref m_iActiveLoopDialogue, 0, m_liLoopDialogues.Count);
 				DialogueFlow loopDialogue = m_liLoopDialogues[m_iActiveLoopDialogue];
 				// Start at 0 again if max was reached
 				MathHelper.ModifyZeroBasedIndex(ref m_iActiveLoopDialogue, 1, m_liLoopDialogues.Count);
