@@ -8,10 +8,6 @@ namespace ELLEDEX.CharacterCreation.Character
 	/// </summary>
 	public class CustomizableCharacter : MonoBehaviour
 	{
-		private CharacterCustomizationSaveData m_configuration;
-
-		public CharacterCustomizationSaveData Configuration => m_configuration;
-
 		/// <summary>
 		/// Raised when a configuration has been loaded onto the character.
 		/// </summary>
@@ -19,8 +15,7 @@ namespace ELLEDEX.CharacterCreation.Character
 
 		public void LoadConfiguration(CharacterCustomizationSaveData _configuration)
 		{
-			m_configuration = _configuration;
-			OnConfigurationLoaded?.Invoke(m_configuration);
+			OnConfigurationLoaded?.Invoke(_configuration);
 		}
 	}
 }
