@@ -26,6 +26,7 @@ namespace ELLEDEX.Tests
 			SetStatic(typeof(DialogueHandler), "s_bForcedDialogueEnableCameraFocusEvent", true);
 			ShopManager.s_bUseCameraPresentation = false;
 			ShopManager.s_shopClosedEvent = null;
+			ShopManager.CloseShop();
 		}
 
 		private static void SetStatic(Type _type, string _strField, object _value)
