@@ -72,6 +72,26 @@ namespace ELLEDEX.Tests
 				"any False", "dialogueMode True", "notInDialogue False" }, liCalls);
 		}
 
+		[Theory]
+		[InlineData(true, false, false)]
+		[InlineData(false, false, true)]
+		[InlineData(true, true, true)]
+		[InlineData(false, true, false)]
+		public void ListNeedsAllOrAnyOfItsConditions(bool _bAllConditionsMustBeMet, bool _bEmpty, bool _bMet)
+		{
+			string strSeen = NewGuid();
+			ProgressionSaveData.bMarkFirstEncounterDialogueAsSeen(strSeen);
+			ProgressionMilestoneDataConditionList conditionList = new ProgressionMilestoneDataConditionList(_bAllConditionsMustBeMet);
+			if(!_bEmpty)
+			{
+				Host.SetField(conditionList, "m_liConditions", new List<IProgressionMilestoneDataCondition> {
+					Condition<FirstEncounterDialogueSeenCondition>(HasComparer.has, Reference<Dialogue_SO>(NewGuid())),
+					Condition<FirstEncounterDialogueSeenCondition>(HasComparer.has, Reference<Dialogue_SO>(strSeen)) });
+			}
+
+			Assert.Equal(_bMet, conditionList.bCheckProgressionConditions());
+		}
+
 		[Fact]
 		public void FirstEncounterWhoseConditionsBecomeMetLaterIsQueuedOnce()
 		{
