@@ -8,8 +8,6 @@ namespace UnityEngine.AddressableAssets
 	{
 		[SerializeField] private string m_AssetGUID;
 
-		public AssetReference() { }
-
 		public AssetReference(string _strGuid)
 		{
 			m_AssetGUID = _strGuid;

@@ -64,11 +64,6 @@ namespace UnityEngine
 		{
 			Host.StopCoroutines(this, _routine);
 		}
-
-		public void StopCoroutine(Coroutine _coroutine)
-		{
-			Host.StopCoroutines(this, _coroutine?.m_routine);
-		}
 	}
 
 	public sealed class Coroutine
