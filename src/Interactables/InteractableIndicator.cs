@@ -11,8 +11,6 @@ namespace ELLEDEX.Interactables
 
 		private IInteractable m_interactable;
 
-		public IInteractable Interactable => m_interactable;
-
 		public void SetInteractable(IInteractable _interactable)
 		{
 			m_interactable = _interactable;
