@@ -303,8 +303,8 @@ namespace UnityEngine
 		#region Serializer
 
 		/// <summary>
-		/// Gives null serialized fields the values the engine's serializer gives a new object: empty arrays and lists,
-		/// and new instances of serializable classes (not of engine objects or [SerializeReference] fields).
+		/// Gives null serialized fields the values the engine's serializer gives a new object: empty strings, arrays and
+		/// lists, and new instances of serializable classes (not of engine objects or [SerializeReference] fields).
 		/// </summary>
 		internal static void InitializeSerializedFields(object _target, int _iDepth)
 		{
@@ -322,7 +322,11 @@ namespace UnityEngine
 					object value = field.GetValue(_target);
 					if(value == null)
 					{
-						if(fieldType.IsArray)
+						if(fieldType == typeof(string))
+						{
+							value = "";
+						}
+						else if(fieldType.IsArray)
 						{
 							value = Array.CreateInstance(fieldType.GetElementType(), 0);
 						}

@@ -38,7 +38,7 @@ namespace ELLEDEX.Tests
 			Assert.Equal("Well met, traveller. I have kept this lighthouse for forty years.", scene.DialogueUI.strLine);
 
 			scene.DialogueUI.ContinueDialogue();
-			Assert.Equal("When the lamp goes dark, {0} comes calling.", scene.DialogueUI.strLine);
+			Assert.Equal("When the lamp goes dark, the fog comes calling.", scene.DialogueUI.strLine);
 			Assert.Equal("Talk", scene.SpeakerInteractable.strActivationPrompt);
 
 			scene.DialogueUI.ContinueDialogue();
@@ -55,6 +55,23 @@ namespace ELLEDEX.Tests
 			Assert.Equal("Mind the rocks on your way down.", scene.DialogueUI.strLine);
 			scene.DialogueUI.ContinueDialogue();
 			Assert.False(DialogueHandler.bIsInDialogueMode);
+		}
+
+		[Fact]
+		public void DialogueWithoutTextShowsNoLineAndEndsOnContinue()
+		{
+			DialogueScene scene = DialogueScene.Load(_scene => Host.SetField(_scene.Speaker, "m_speakerStateSO",
+				State(new DialogueFlow(null, ScriptableObject.CreateInstance<Dialogue_SO>()))));
+			scene.EnterTrigger();
+			scene.PressInteract();
+
+			Assert.True(DialogueHandler.bIsInDialogueMode);
+			Assert.True(scene.DialogueUI.bIsVisible);
+			Assert.Null(scene.DialogueUI.strLine);
+
+			scene.DialogueUI.ContinueDialogue();
+			Assert.False(DialogueHandler.bIsInDialogueMode);
+			Assert.False(EntityPossessionManager.Instance.bIsControllerMapRuleSetActive(InputUtils.ControllerMapRuleSet.Dialogue));
 		}
 
 		[Fact]
@@ -119,7 +136,7 @@ namespace ELLEDEX.Tests
 			scene.PressInteract();
 
 			Assert.Equal(1, iSequencesStarted);
-			Assert.Equal("When the lamp goes dark, {0} comes calling.", scene.DialogueUI.strLine);
+			Assert.Equal("When the lamp goes dark, the fog comes calling.", scene.DialogueUI.strLine);
 		}
 
 		[Theory]
