@@ -78,7 +78,7 @@ namespace ELLEDEX.Examples
 			PlayerInteraction = goPlayer.AddComponent<EntityInteractionComponent>();
 			PlayerCollider = goPlayer.AddComponent<Collider>();
 
-			FirstEncounterDialogue = CreateDialogue("dialogue_KEEPER_FIRSTENCOUNTER", "Well met, traveller. I have kept this lighthouse for forty years.\nWhen the lamp goes dark, {0} comes calling.");
+			FirstEncounterDialogue = CreateDialogue("dialogue_KEEPER_FIRSTENCOUNTER", "Well met, traveller. I have kept this lighthouse for forty years.\nWhen the lamp goes dark, the fog comes calling.");
 			LoopDialogue = CreateDialogue("dialogue_KEEPER_LOOP", "Mind the rocks on your way down.");
 			SpeakerData = ScriptableObject.CreateInstance<DialogueSpeakerData_SO>();
 			SpeakerData.name = "dialoguespeakerdata_KEEPER";

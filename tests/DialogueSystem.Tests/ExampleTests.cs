@@ -14,7 +14,7 @@ namespace ELLEDEX.Tests
 			Assert.Equal(0, iExitCode);
 			Assert.Contains("Highlight shown: True, glow: 1, prompt: Talk", strOutput);
 			string[] arShown = { "Dialogue mode: True", "Keeper Alma: \"Well met, traveller. I have kept this lighthouse for forty years.\" (Normal)",
-				"Keeper Alma: \"When the lamp goes dark, {0} comes calling.\"", "Dialogue mode: False", "first encounter dialogue False, any dialogue True",
+				"Keeper Alma: \"When the lamp goes dark, the fog comes calling.\"", "Dialogue mode: False", "first encounter dialogue False, any dialogue True",
 				"Dialogue mode: True", "Keeper Alma: \"Mind the rocks on your way down.\"", "Dialogue mode: False" };
 			int iAt = 0;
 			foreach(string strShown in arShown)
