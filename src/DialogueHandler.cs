@@ -102,8 +102,8 @@ namespace ELLEDEX.DialogueSystem
 
 		public static void ClearStatics()
 		{
-			// Clears handlers and per-dialogue state between sessions. The camera focus data, the
-			// camera focus flag and the sequence data are left as they are.
+			// Clears handlers and per-dialogue state between sessions, dialogue mode included. The
+			// camera focus data, the camera focus flag and the sequence data are left as they are.
 			OnDialogueSequenceStarted		= null;
 			OnDialogueTransitionStarted		= null;
 			OnDialogueFinished				= null;
@@ -112,6 +112,7 @@ namespace ELLEDEX.DialogueSystem
 			s_goActiveDialogueInteractor	= null;
 			s_bIsActiveDialogueFirstEncounter = false;
 			s_bIsActiveDialogueForced = false;
+			s_bIsInDialogueMode				= false;
 			s_liActiveDialogueFlows			= null;
 			s_startPresentationCamFadedInEvent = null;
 			s_stopPresentationCamFadedInEvent = null;

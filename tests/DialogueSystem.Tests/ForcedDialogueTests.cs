@@ -95,6 +95,11 @@ namespace ELLEDEX.Tests
 			scene.RunFrames(11);
 			Assert.Null(scene.CameraController.tFocusTarget);
 			Assert.Equal(new[] { "first:Player" }, m_liLog);
+
+			// A new session clears the statics while that dialogue still runs; it starts a forced dialogue again.
+			DialogueHandler.ClearStatics();
+			ForceEvent(scene.Speaker, false, arRecord("third")).OnActivation(scene.Player.gameObject);
+			Assert.Equal(new[] { "first:Player", "third:Player" }, m_liLog);
 		}
 
 		[Theory]

@@ -22,7 +22,6 @@ namespace ELLEDEX.Tests
 		{
 			Host.Reset();
 			DialogueHandler.ClearStatics();
-			SetStatic(typeof(DialogueHandler), "s_bIsInDialogueMode", false);
 			SetStatic(typeof(DialogueHandler), "s_bForcedDialogueEnableCameraFocusEvent", true);
 			ShopManager.s_bUseCameraPresentation = false;
 			ShopManager.s_shopClosedEvent = null;
