@@ -398,6 +398,8 @@ namespace ELLEDEX.DialogueSystem
 				// After removal m_iActiveLoopDialogue may point past the end; GetNextLoopDialogue
 				// wraps it back into range.
 				m_liLoopDialogues.Remove(_dialogueFlow);
+				// Watch for the loop conditions to be met again
+				InitializeDialogueConditions(_dialogueFlow.LoopDialogueConditions, (conditionlist, bConditionsMet) => AddLoopDialogueAgain(_dialogueFlow, conditionlist, bConditionsMet));
 				bUpdateHasAnyDialogue();
 			}
 		}
@@ -411,6 +413,8 @@ namespace ELLEDEX.DialogueSystem
 
 				m_liLoopDialogues ??= new List<DialogueFlow>();
 				m_liLoopDialogues.Add(_dialogueFlow);
+				// Watch for the loop conditions to no longer be met
+				InitializeDialogueConditions(_dialogueFlow.LoopDialogueConditions, (conditionlist, bConditionsMet) => LoopDialogueConditionChanged(_dialogueFlow, conditionlist, bConditionsMet));
 				bUpdateHasAnyDialogue();
 			}
 		}
@@ -559,7 +563,7 @@ namespace ELLEDEX.DialogueSystem
 		{
 			foreach(DialogueFlow dialogueFlow in m_speakerStateSO.arDialogueFlows)
 			{
-				ProgressionSaveData.RemoveSeenFirstEncounterDialogue(dialogueFlow.FirstEncounterDialogueSO.strGuid);
+				ProgressionSaveData.RemoveSeenFirstEncounterDialogue(dialogueFlow.FirstEncounterDialogueSO?.strGuid);
 			}
 			// Rebuilds so cleared dialogues are queued again as First Encounter Dialogues.
 			LoadDialogueState(true);

@@ -127,6 +127,29 @@ namespace ELLEDEX.Tests
 		}
 
 		[Fact]
+		public void LoopDialogueLeavesAndComesBackEachTimeItsConditionsChange()
+		{
+			DialogueSpeaker otherSpeaker = null;
+			DialogueScene scene = DialogueScene.Load(_scene =>
+			{
+				otherSpeaker = new GameObject("Other").AddComponent<DialogueSpeaker>();
+				Host.SetField(otherSpeaker, "m_arEnableObjectsByConditionState", new GameObject[0]);
+				Host.SetField(_scene.Speaker, "m_speakerStateSO", State(Flow(null, _scene.LoopDialogue, null,
+					Conditions(Condition<HasAnyDialogueCondition>(HasComparer.hasNot, otherSpeaker)))));
+			});
+			Assert.True(scene.Speaker.bHasAnyDialogue);
+
+			for(int i = 0; i < 2; i++)
+			{
+				otherSpeaker.LoadSpeakerStateExternal(State(Flow(null, scene.LoopDialogue)));
+				Assert.False(scene.Speaker.bHasAnyDialogue);
+				otherSpeaker.LoadSpeakerStateExternal(State());
+				Assert.True(scene.Speaker.bHasAnyDialogue);
+			}
+			Assert.Equal(new[] { scene.LoopDialogue }, liTalk(scene));
+		}
+
+		[Fact]
 		public void StateObjectsAndDialoguesFollowTheStateConditions()
 		{
 			string strUnlock = NewGuid();
