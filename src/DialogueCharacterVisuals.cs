@@ -148,8 +148,10 @@ namespace ELLEDEX.DialogueSystem
              * instead of in the prefab hierarchy.
              */
             m_despawnVfx.transform.SetParent(null, true);
-            // The effect stays detached from now on. Spawn does not re-parent it, so it stays
-            // wherever it was last played.
+            // The effect stays detached from now on and does not follow the character, so it is
+            // moved to the character each time, where the despawn sound plays too.
+            m_despawnVfx.transform.position = transform.position;
+            m_despawnVfx.transform.rotation = transform.rotation;
             m_despawnVfx.Play();
 
             GameplaySFXHelper.Instance.PlayOneShot(m_despawnSfx, transform.position, transform.rotation);

@@ -65,20 +65,23 @@ namespace ELLEDEX.Tests
 			DialogueCharacterVisuals visuals = CreateCharacter();
 			DialogueCharacterAnimatorSMB firstSMB = m_animator.GetBehaviours<DialogueCharacterAnimatorSMB>()[0];
 
+			// The pooled character is spawned again somewhere else.
+			Vector3[] arPositions = { new Vector3(1f, 2f, 3f), new Vector3(4f, 5f, 6f) };
 			for(int i = 0; i < 2; i++)
 			{
+				visuals.transform.position = arPositions[i];
 				string strSpawn = strCaptureConsole(visuals.Spawn);
 
 				Assert.True(visuals.gameObject.activeInHierarchy);
 				Assert.Contains("ParticleSystem SpawnVfx plays", strSpawn);
-				Assert.Contains("AudioClip SpawnClip sounds at (1.00, 2.00, 3.00)", strSpawn);
+				Assert.Contains($"AudioClip SpawnClip sounds at {arPositions[i]}", strSpawn);
 
 				string strDespawn = strCaptureConsole(visuals.Despawn);
 
 				Assert.False(visuals.gameObject.activeSelf);
 				Assert.Null(m_despawnVfx.transform.parent);
-				Assert.Contains("ParticleSystem DespawnVfx plays", strDespawn);
-				Assert.Contains("AudioClip DespawnClip sounds at (1.00, 2.00, 3.00)", strDespawn);
+				Assert.Contains($"ParticleSystem DespawnVfx plays at {arPositions[i]}", strDespawn);
+				Assert.Contains($"AudioClip DespawnClip sounds at {arPositions[i]}", strDespawn);
 				// Disabling destroyed the bound behaviour; the next spawn binds a fresh one.
 				Assert.True(firstSMB == null);
 			}
