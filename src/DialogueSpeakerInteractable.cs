@@ -296,6 +296,7 @@ namespace ELLEDEX.DialogueSystem
         public void UpdateInteractionPromp(CustomLocalizedString _newLocalizedString)
         {
             m_interactionPrompt = _newLocalizedString;
+            UpdateInteractionPrompt?.Invoke(this);
         }
 
         #endregion
