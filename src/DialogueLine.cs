@@ -63,7 +63,7 @@ namespace ELLEDEX.DialogueSystem
 				? m_customLocalizedString.strGetLocalizedText(germanLocale)
 				: m_customLocalizedString.strUnlocalizedText;
 			// Up to 140 characters pass. 141 or more count as over the limit.
-			return strText.Length > 140;
+			return strText.Length > Dialogue_SO.c_iDialogueLineCharacterLimit;
 		}
 
 		#endregion // Data Validation
